@@ -1,0 +1,89 @@
+using RRRCore.Balance;
+using RRRMonsters;
+using UnityEngine;
+
+namespace RRRMonsters.monster
+{
+    /// <summary>
+    /// Troll variant that throws boulders, built from a clone of the Troll.
+    /// </summary>
+    public static class TrollTosser
+    {
+        internal static string OriginalName = "Troll";
+
+        internal static void LateLoadTrollTosser(GameObject clone)
+        {
+            Character character = clone.GetComponent<Character>();
+            character.m_name = "Troll Tosser";
+            character.m_health = character.m_health * 1.1f;
+            character.m_acceleration = character.m_acceleration * 1.25f;
+            character.m_speed = character.m_speed * 1.25f;
+            character.m_walkSpeed = character.m_walkSpeed * 1.25f;
+            character.m_runSpeed = character.m_runSpeed * 1.25f;
+
+            Humanoid humanoid = (Humanoid)character;
+            humanoid.m_defaultItems = new GameObject[] { DesignBoulderToss(), DesignGroundSlam() };
+            // Clears the random item sets so the troll uses only the two attacks given above.
+            humanoid.m_randomSets = new Humanoid.ItemSet[0];
+
+            GameObject ragdoll = RRRCore.RRRLateLoadPrefabs.Clone("Troll_ragdoll", clone.name + "_ragdoll");
+            // Index 1 is taken to be the ragdoll in the troll's death effects.
+            character.m_deathEffects.m_effectPrefabs[1].m_prefab = ragdoll;
+            DesignAppearance(clone);
+            DesignAppearance(ragdoll);
+        }        
+
+        private static GameObject DesignBoulderToss()
+        {
+            GameObject throwAttack1 = RRRCore.RRRLateLoadPrefabs.Clone("troll_throw", RRRMonsterName.RRR_TrollTosser.ToString() + "_throw", true, true);
+            var visualsroot1 = throwAttack1.GetComponent<ItemDrop>();
+            visualsroot1.m_itemData.m_shared.m_dodgeable = true;
+            visualsroot1.m_itemData.m_shared.m_blockable = true;
+            visualsroot1.m_itemData.m_shared.m_attack.m_projectileVel = 70f;
+            visualsroot1.m_itemData.m_shared.m_attack.m_projectileBursts = 2;
+            // Bursts of two with zero interval throw both boulders at once, spread between 6 and
+            // 12 degrees of inaccuracy.
+            visualsroot1.m_itemData.m_shared.m_attack.m_projectileAccuracy = 6f;
+            visualsroot1.m_itemData.m_shared.m_attack.m_projectileAccuracyMin = 12f;
+            visualsroot1.m_itemData.m_shared.m_attack.m_burstInterval = 0f;
+            visualsroot1.m_itemData.m_shared.m_aiAttackInterval = 4f;
+            visualsroot1.m_itemData.m_shared.m_aiAttackRange = 25f;
+            // Will not throw within 8 units, leaving close range to the ground slam, which reaches
+            // 6.
+            visualsroot1.m_itemData.m_shared.m_aiAttackRangeMin = 8f;
+            visualsroot1.m_itemData.m_shared.m_aiPrioritized = true;
+            return throwAttack1;
+        }
+   
+        private static GameObject DesignGroundSlam()
+        {
+            GameObject slamAttack1 = RRRCore.RRRLateLoadPrefabs.Clone("troll_groundslam", RRRMonsterName.RRR_TrollTosser.ToString() + "_slam", true, true);
+            var visualsRoot2 = slamAttack1.GetComponent<ItemDrop>();            
+            // Blunt damage is 1.2 times the cloned value, for example 50 becomes 60.
+            visualsRoot2.m_itemData.m_shared.m_damages.m_blunt = visualsRoot2.m_itemData.m_shared.m_damages.m_blunt * 1.2f;
+            visualsRoot2.m_itemData.m_shared.m_attack.m_attackRange = 6f;
+            visualsRoot2.m_itemData.m_shared.m_aiAttackInterval = 2f;
+            visualsRoot2.m_itemData.m_shared.m_aiAttackRange = 6f;            
+         
+            return slamAttack1;
+        }
+     
+        private static void DesignAppearance(GameObject clone)
+        {
+            // An absolute scale, unlike the shaman's multiplier, so calling this again gives the
+            // same result.
+            clone.transform.localScale = new Vector3(1.2f, 1.1f, 1.2f);
+            
+            var meshes = clone.GetComponentsInChildren<SkinnedMeshRenderer>();
+            
+            foreach (var mesh in meshes)
+            {
+                if (mesh.gameObject.name == "Body" || mesh.gameObject.name == "Hair")
+                {
+                    mesh.sharedMaterial = new Material(mesh.sharedMaterial);
+                    mesh.sharedMaterial.mainTexture = Plugin.Assets.LoadAsset<Texture2D>("Assets/Textures/rrr_trolltosser_diffuse.png");
+                }
+            }
+        }
+    }
+}
