@@ -51,6 +51,14 @@ namespace RRRMonsters
             }
             // Reloads from disk so that edits made while the game runs are picked up on each load.
             Config.Reload();
+            foreach (var name in Configs.Config_ExportExistingPrefabs.Value.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                var template = RRRCustomMobs.ExportTemplate(name.Trim());
+                if (template == null)
+                    log.LogWarning($"No template to export for prefab: {name.Trim()}");
+                else
+                    File.WriteAllText(Path.Combine(BepInEx.Paths.ConfigPath, $"rrrmonsters.custom.Exported.{name.Trim()}.json"), template);
+            }
             foreach (var file in Directory.GetFiles(BepInEx.Paths.ConfigPath, "rrrmonsters.custom.*.json", SearchOption.AllDirectories))
             {
                 // Exported templates share the file name pattern and sit in the same folders, so
