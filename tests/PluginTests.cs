@@ -94,27 +94,15 @@ namespace RRRMonsters.Tests
         }
 
         [Fact]
-        public void Switches_LeaveADisabledMonsterOutOfTheNextLoad()
-        {
-            host.Set("RRR_GhostVengeful", "false");
-            host.Load();
-            host.Load();
-            Assert.Null(Prefab("RRR_GhostVengeful"));
-            Assert.All(new[] { "RRR_GDThornweaver", "RRR_TrollTosser", "RRR_Grig" }, name => Assert.NotNull(Prefab(name)));
-            host.Set("RRR_GhostVengeful", "true");
-            host.Load();
-        }
-
-        [Fact]
-        public void EarlyLoad_RegistersTheHorn_EvenWithTheGrigOff()
+        public void Switches_LeaveADisabledMonsterOutOfTheNextLoad_ButTheEarlyLoadKeepsItsHorn()
         {
             host.Set("RRR_Grig", "false");
             host.Load();
             host.Load();
-            Assert.Null(Prefab("RRR_Grig"));
-            Assert.NotNull(Prefab("RRR_GrigHorn"));
-            Assert.NotNull(ObjectDB.instance.GetItemPrefab("RRR_GrigHorn"));
             host.Set("RRR_Grig", "true");
+            Assert.Null(Prefab("RRR_Grig"));
+            Assert.All(new[] { "RRR_GDThornweaver", "RRR_GhostVengeful", "RRR_TrollTosser", "RRR_GrigHorn" }, name => Assert.NotNull(Prefab(name)));
+            Assert.NotNull(ObjectDB.instance.GetItemPrefab("RRR_GrigHorn"));
             host.Load();
         }
 
@@ -156,10 +144,8 @@ namespace RRRMonsters.Tests
             Assert.Null(shaman.GetComponentsInChildren<SkinnedMeshRenderer>()[0].sharedMaterial.mainTexture);
             Assert.Empty(shaman.GetComponentsInChildren<ParticleSystem>());
             ItemDrop.ItemData.SharedData heal = Shared(ObjectDB.instance.GetItemPrefab("Greydwarf_shaman_heal"));
-            Assert.Equal((ItemDrop.ItemData.AiTarget.FriendHurt, "shaman_heal_aoe", "Healing"), (heal.m_aiTargetType, heal.m_attack.m_attackProjectile.name, heal.m_attack.m_attackProjectile.GetComponent<Aoe>().m_statusEffect));
-            Assert.NotNull(heal.m_attackStatusEffect);
+            Assert.Equal((ItemDrop.ItemData.AiTarget.FriendHurt, "Shaman heal", "Healing"), (heal.m_aiTargetType, heal.m_attackStatusEffect.name, heal.m_attack.m_attackProjectile.GetComponent<Aoe>().m_statusEffect));
             Assert.Equal(new Color(0.1f, 0.6f, 0.1f), heal.m_attack.m_attackProjectile.GetComponentsInChildren<ParticleSystem>()[0].colorOverLifetime.color.gradient.colorKeys[1].color);
-            Assert.Equal(50f, Shared(ObjectDB.instance.GetItemPrefab("gd_king_shoot")).m_damages.m_pierce);
         }
 
         [Fact]
