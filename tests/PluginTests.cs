@@ -15,7 +15,7 @@ namespace RRRMonsters.Tests
     /// The host's part, as in example/: one plug-in a process, with a custom mob file and an exported
     /// template in a sub-folder of the config folder.
     /// </summary>
-    public class Host
+    public class Host : IDisposable
     {
         public readonly string ConfigPath = Path.Combine(Path.GetTempPath(), "rrrmonsters-" + Guid.NewGuid());
         public string ConfigFile => Path.Combine(ConfigPath, "com.britera.rrrmonsters.cfg");
@@ -29,6 +29,8 @@ namespace RRRMonsters.Tests
             GameScene.Load("start");
             new GameObject("BepInEx_Manager").AddComponent<Plugin>();
         }
+
+        public void Dispose() => Directory.Delete(ConfigPath, true);
 
         public void Load(string scene = "main")
         {
