@@ -51,13 +51,14 @@ namespace RRRMonsters
             }
             // Reloads from disk so that edits made while the game runs are picked up on each load.
             Config.Reload();
-            foreach (var name in Configs.Config_ExportExistingPrefabs.Value.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries))
+            foreach (var entry in Configs.Config_ExportExistingPrefabs.Value.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries))
             {
-                var template = RRRCustomMobs.ExportTemplate(name.Trim());
+                var name = entry.Trim();
+                var template = RRRCustomMobs.ExportTemplate(name);
                 if (template == null)
-                    log.LogWarning($"No template to export for prefab: {name.Trim()}");
+                    log.LogWarning($"No template to export for prefab: {name}");
                 else
-                    File.WriteAllText(Path.Combine(BepInEx.Paths.ConfigPath, $"rrrmonsters.custom.Exported.{name.Trim()}.json"), template);
+                    File.WriteAllText(Path.Combine(BepInEx.Paths.ConfigPath, $"rrrmonsters.custom.Exported.{name}.json"), template);
             }
             foreach (var file in Directory.GetFiles(BepInEx.Paths.ConfigPath, "rrrmonsters.custom.*.json", SearchOption.AllDirectories))
             {
