@@ -14,8 +14,8 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public class BepInPlugin : Attribute
     {
-        public string GUID, Name, Version;
-        public BepInPlugin(string GUID, string Name, string Version) { this.GUID = GUID; this.Name = Name; this.Version = Version; }
+        public string GUID, Name;
+        public BepInPlugin(string GUID, string Name, string Version) { this.GUID = GUID; this.Name = Name; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

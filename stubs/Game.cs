@@ -19,7 +19,6 @@ public class Humanoid : Character
 
     public class ItemSet
     {
-        public string m_name = "";
         public GameObject[] m_items = new GameObject[0];
     }
 }
@@ -77,7 +76,6 @@ public class ItemDrop : MonoBehaviour
 
         public class SharedData
         {
-            public string m_name = "";
             public HitData.DamageTypes m_damages;
             public bool m_dodgeable, m_blockable;
             public Attack m_attack = new Attack();
@@ -158,11 +156,10 @@ public static class GameScene
             Mesh(body, "Visual/Body", "troll");
             Mesh(body, "Visual/Hair", "troll_hair");
         }
-        Child(Prefab("gd_king"), "Visual/branches").AddComponent<ParticleSystem>().m_startColor = new ParticleSystem.MinMaxGradient(new Color(0.3f, 0.5f, 0.1f));
+        Child(Prefab("gd_king"), "Visual/branches").AddComponent<ParticleSystem>();
 
         ItemDrop.ItemData.SharedData shoot = Item("gd_king_shoot");
         shoot.m_damages.m_pierce = 50f;
-        shoot.m_attack.m_attackAnimation = "shoot";
         shoot.m_attack.m_projectileVel = 30f;
         shoot.m_aiAttackRange = 30f;
         Item("Greydwarf_shaman_attack").m_startEffect.m_effectPrefabs = new[] { Effect(Prefab("sfx_greydwarf_shaman_attack")) };
@@ -204,8 +201,8 @@ public static class GameScene
         troll.m_deathEffects.m_effectPrefabs = new[] { Effect(Prefab("vfx_troll_death")), Effect(trollRagdoll) };
         troll.m_randomSets = new[]
         {
-            new Humanoid.ItemSet { m_name = "punch", m_items = new[] { ObjectDB.instance.GetItemPrefab("troll_punch"), ObjectDB.instance.GetItemPrefab("troll_groundslam") } },
-            new Humanoid.ItemSet { m_name = "throw", m_items = new[] { ObjectDB.instance.GetItemPrefab("troll_throw"), ObjectDB.instance.GetItemPrefab("troll_groundslam") } }
+            new Humanoid.ItemSet { m_items = new[] { ObjectDB.instance.GetItemPrefab("troll_punch"), ObjectDB.instance.GetItemPrefab("troll_groundslam") } },
+            new Humanoid.ItemSet { m_items = new[] { ObjectDB.instance.GetItemPrefab("troll_throw"), ObjectDB.instance.GetItemPrefab("troll_groundslam") } }
         };
     }
 
@@ -239,7 +236,7 @@ public static class GameScene
         if (item == null)
         {
             item = Prefab(name);
-            item.AddComponent<ItemDrop>().m_itemData.m_shared.m_name = "$item_" + name.ToLowerInvariant();
+            item.AddComponent<ItemDrop>();
             ObjectDB.instance.m_items.Add(item);
         }
         return item.GetComponent<ItemDrop>().m_itemData.m_shared;

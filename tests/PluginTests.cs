@@ -81,7 +81,7 @@ namespace RRRMonsters.Tests
 
         private static void Near(Vector3 expected, Vector3 actual)
         {
-            Assert.True(Vector3.Dot(expected - actual, expected - actual) < 1e-6f, $"{expected} != {actual}");
+            Assert.True(Vector3.Dot(expected - actual, expected - actual) < 1e-6f);
         }
 
         [Fact]
