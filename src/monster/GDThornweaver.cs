@@ -107,22 +107,22 @@ namespace RRRMonsters.monster
             novaAoe.m_hitInterval = 1;
 
             var myParticles = novaProjectile.GetComponentsInChildren<ParticleSystem>();
-            foreach (var axe in myParticles)
+            foreach (var particle in myParticles)
             {
                 // flames_world
-                if (axe.gameObject.name == "flames_world")
+                if (particle.gameObject.name == "flames_world")
                 {
-                    var cl = axe.colorOverLifetime;
-                    var colorgradient = cl.color;
-                    var colorgradient2 = colorgradient.gradient;
+                    var colorOverLifetime = particle.colorOverLifetime;
+                    var colorGradient = colorOverLifetime.color;
+                    var gradient = colorGradient.gradient;
                     // Changes are made to copies and must be written back step by step, because
                     // the particle module, gradient and key array are value copies.
-                    var kitty = colorgradient2.colorKeys;
-                    kitty[0].color = new Color(0.64f, 0.11f, 1.0f);
-                    kitty[1].color = new Color(0.4f, 0.0f, 0.7f);
-                    colorgradient2.colorKeys = kitty;
-                    colorgradient.gradient = colorgradient2;
-                    cl.color = colorgradient;
+                    var colorKeys = gradient.colorKeys;
+                    colorKeys[0].color = new Color(0.64f, 0.11f, 1.0f);
+                    colorKeys[1].color = new Color(0.4f, 0.0f, 0.7f);
+                    gradient.colorKeys = colorKeys;
+                    colorGradient.gradient = gradient;
+                    colorOverLifetime.color = colorGradient;
                 }
             }
 
@@ -166,13 +166,13 @@ namespace RRRMonsters.monster
                     // returns null if the bone path changes, and the copy then ends up at the
                     // root.
                     ParticleSystem leafParticles = Object.Instantiate(particle, clone.transform.Find("Visual/Armature.001/root/spine1/spine2/spine3/l_shoulder/l_arm1/l_arm2/l_hand/l_middle1/"));
-                    var other = leafParticles.shape;
-                    other.enabled = false;
+                    var shape = leafParticles.shape;
+                    shape.enabled = false;
                     var main = leafParticles.main;
                     main.gravityModifier = 0.05f;
                     main.maxParticles = 80;
                     main.startLifetime = new ParticleSystem.MinMaxCurve(1.7f, 1.8f);
-                    ParticleSystem leafParticles2 = Object.Instantiate(leafParticles, clone.transform.Find("Visual/Armature.001/root/spine1/spine2/spine3/r_shoulder/r_arm1/r_arm2/r_hand/r_middle1/"));
+                    Object.Instantiate(leafParticles, clone.transform.Find("Visual/Armature.001/root/spine1/spine2/spine3/r_shoulder/r_arm1/r_arm2/r_hand/r_middle1/"));
                     // Only the first "branches" system is copied.
                     break;
                 }
