@@ -26,11 +26,11 @@ namespace RRRMonsters.monster
             ((Humanoid)c).m_randomWeapon = new GameObject[] { DesignBurnAttack() };
 
             var myParticles = clone.GetComponentsInChildren<ParticleSystem>();
-            foreach (var axe in myParticles)
+            foreach (var particle in myParticles)
             {
-                if (axe.gameObject.name == "evil_smoke")
+                if (particle.gameObject.name == "evil_smoke")
                 { 
-                    var main = axe.main;
+                    var main = particle.main;
                     var myColor = main.startColor;
                     // Dark red smoke to tell it apart from the regular ghost.
                     myColor.color = new Color(0.5f, 0f, 0f, 1f);
@@ -54,12 +54,8 @@ namespace RRRMonsters.monster
             GameObject burnAtk = RRRCore.RRRLateLoadPrefabs.Clone("Ghost_attack", string.Format("{0}_attack", RRRMonsterName.RRR_GhostVengeful), true, true);
 
             ItemDrop d = burnAtk.GetComponent<ItemDrop>();
-            // DamageTypes is a struct, so it is changed on a copy and assigned back; without that
-            // assignment the change would be lost.
-            HitData.DamageTypes dmg = d.m_itemData.m_shared.m_damages;
-            dmg.m_slash = MeleeDmgSlash;
-            dmg.m_fire = MeleeDmgFire;
-            d.m_itemData.m_shared.m_damages = dmg;
+            d.m_itemData.m_shared.m_damages.m_slash = MeleeDmgSlash;
+            d.m_itemData.m_shared.m_damages.m_fire = MeleeDmgFire;
 
             return burnAtk;
         }
