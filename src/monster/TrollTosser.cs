@@ -35,37 +35,37 @@ namespace RRRMonsters.monster
 
         private static GameObject DesignBoulderToss()
         {
-            GameObject throwAttack1 = RRRCore.RRRLateLoadPrefabs.Clone("troll_throw", RRRMonsterName.RRR_TrollTosser.ToString() + "_throw", true, true);
-            var visualsroot1 = throwAttack1.GetComponent<ItemDrop>();
-            visualsroot1.m_itemData.m_shared.m_dodgeable = true;
-            visualsroot1.m_itemData.m_shared.m_blockable = true;
-            visualsroot1.m_itemData.m_shared.m_attack.m_projectileVel = 70f;
-            visualsroot1.m_itemData.m_shared.m_attack.m_projectileBursts = 2;
+            GameObject throwAttack = RRRCore.RRRLateLoadPrefabs.Clone("troll_throw", RRRMonsterName.RRR_TrollTosser.ToString() + "_throw", true, true);
+            var throwItem = throwAttack.GetComponent<ItemDrop>();
+            throwItem.m_itemData.m_shared.m_dodgeable = true;
+            throwItem.m_itemData.m_shared.m_blockable = true;
+            throwItem.m_itemData.m_shared.m_attack.m_projectileVel = 70f;
+            throwItem.m_itemData.m_shared.m_attack.m_projectileBursts = 2;
             // Bursts of two with zero interval throw both boulders at once, spread between 6 and
             // 12 degrees of inaccuracy.
-            visualsroot1.m_itemData.m_shared.m_attack.m_projectileAccuracy = 6f;
-            visualsroot1.m_itemData.m_shared.m_attack.m_projectileAccuracyMin = 12f;
-            visualsroot1.m_itemData.m_shared.m_attack.m_burstInterval = 0f;
-            visualsroot1.m_itemData.m_shared.m_aiAttackInterval = 4f;
-            visualsroot1.m_itemData.m_shared.m_aiAttackRange = 25f;
+            throwItem.m_itemData.m_shared.m_attack.m_projectileAccuracy = 6f;
+            throwItem.m_itemData.m_shared.m_attack.m_projectileAccuracyMin = 12f;
+            throwItem.m_itemData.m_shared.m_attack.m_burstInterval = 0f;
+            throwItem.m_itemData.m_shared.m_aiAttackInterval = 4f;
+            throwItem.m_itemData.m_shared.m_aiAttackRange = 25f;
             // Will not throw within 8 units, leaving close range to the ground slam, which reaches
             // 6.
-            visualsroot1.m_itemData.m_shared.m_aiAttackRangeMin = 8f;
-            visualsroot1.m_itemData.m_shared.m_aiPrioritized = true;
-            return throwAttack1;
+            throwItem.m_itemData.m_shared.m_aiAttackRangeMin = 8f;
+            throwItem.m_itemData.m_shared.m_aiPrioritized = true;
+            return throwAttack;
         }
    
         private static GameObject DesignGroundSlam()
         {
-            GameObject slamAttack1 = RRRCore.RRRLateLoadPrefabs.Clone("troll_groundslam", RRRMonsterName.RRR_TrollTosser.ToString() + "_slam", true, true);
-            var visualsRoot2 = slamAttack1.GetComponent<ItemDrop>();            
+            GameObject slamAttack = RRRCore.RRRLateLoadPrefabs.Clone("troll_groundslam", RRRMonsterName.RRR_TrollTosser.ToString() + "_slam", true, true);
+            var slamItem = slamAttack.GetComponent<ItemDrop>();            
             // Blunt damage is 1.2 times the cloned value, for example 50 becomes 60.
-            visualsRoot2.m_itemData.m_shared.m_damages.m_blunt = visualsRoot2.m_itemData.m_shared.m_damages.m_blunt * 1.2f;
-            visualsRoot2.m_itemData.m_shared.m_attack.m_attackRange = 6f;
-            visualsRoot2.m_itemData.m_shared.m_aiAttackInterval = 2f;
-            visualsRoot2.m_itemData.m_shared.m_aiAttackRange = 6f;            
+            slamItem.m_itemData.m_shared.m_damages.m_blunt = slamItem.m_itemData.m_shared.m_damages.m_blunt * 1.2f;
+            slamItem.m_itemData.m_shared.m_attack.m_attackRange = 6f;
+            slamItem.m_itemData.m_shared.m_aiAttackInterval = 2f;
+            slamItem.m_itemData.m_shared.m_aiAttackRange = 6f;            
          
-            return slamAttack1;
+            return slamAttack;
         }
      
         private static void DesignAppearance(GameObject clone)
