@@ -24,8 +24,8 @@ namespace RRRMonsters.monster
 
             // ProcessReplaceRefs runs before registration so that references in the asset are
             // resolved first.
-            var visual = RRRReplaceRefHandler.ProcessReplaceRefs(Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/RRR_Grig.prefab"));
-            RRRCore.RRRLateLoadPrefabs.Add(visual, true, false);
+            var grig = RRRReplaceRefHandler.ProcessReplaceRefs(Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/RRR_Grig.prefab"));
+            RRRCore.RRRLateLoadPrefabs.Add(grig, true, false);
 
             var ragdoll = RRRCore.RRRReplaceRefHandler.ProcessReplaceRefs(Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/RRR_Grig_ragdoll.prefab"));
             RRRCore.RRRLateLoadPrefabs.Add(ragdoll, true, false);
@@ -47,8 +47,8 @@ namespace RRRMonsters.monster
             RRRCore.RRRLateLoadPrefabs.Add(vfx_shadowstep, true, false);
             var sfx_shadowstepStart = Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/rrr_grig_sfx_shadowstepStart.prefab");
             RRRCore.RRRLateLoadPrefabs.Add(sfx_shadowstepStart, true, false);
-            var sfx_shadowsstepEnd = Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/rrr_grig_sfx_shadowstepEnd.prefab");
-            RRRCore.RRRLateLoadPrefabs.Add(sfx_shadowsstepEnd, true, false);
+            var sfx_shadowstepEnd = Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/rrr_grig_sfx_shadowstepEnd.prefab");
+            RRRCore.RRRLateLoadPrefabs.Add(sfx_shadowstepEnd, true, false);
             var sfx_laugh = Plugin.Assets.LoadAsset<GameObject>("Assets/Prefabs/grig/rrr_grig_sfx_laugh.prefab");
             RRRCore.RRRLateLoadPrefabs.Add(sfx_laugh, true, false);
 
@@ -140,13 +140,13 @@ namespace RRRMonsters.monster
             Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_shadowstepStart"), transform.position, Quaternion.identity);
             Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_shadowstepEnd"), transform.position, Quaternion.identity);
 
-            // Despite its name, this spawns a second shadowstep-end sound; the laugh comes next.
-            ZSFX sfx_laugh = Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_shadowstepEnd"), transform.position, Quaternion.identity).GetComponent<ZSFX>();
+            // One more shadowstep-end sound, at 0.25 s, together with the laugh.
+            ZSFX sfx_endEarly = Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_shadowstepEnd"), transform.position, Quaternion.identity).GetComponent<ZSFX>();
+            sfx_endEarly.m_minDelay = 0.25f;
+            sfx_endEarly.m_maxDelay = 0.25f;
+            ZSFX sfx_laugh = Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_laugh"), transform.position, Quaternion.identity).GetComponent<ZSFX>();
             sfx_laugh.m_minDelay = 0.25f;
             sfx_laugh.m_maxDelay = 0.25f;
-            ZSFX sfx_laugh2 = Instantiate(ZNetScene.instance.GetPrefab("rrr_grig_sfx_laugh"), transform.position, Quaternion.identity).GetComponent<ZSFX>();
-            sfx_laugh2.m_minDelay = 0.25f;
-            sfx_laugh2.m_maxDelay = 0.25f;
         }
 
         private void FixedUpdate()
