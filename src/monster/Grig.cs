@@ -163,7 +163,7 @@ namespace RRRMonsters.monster
             // move grig to the shadowstep position after a short delay
             timer += Time.fixedDeltaTime;
             // Moves the Grig once, 0.15 s after spawn; the flag stops it from being moved again.
-            if (timer >= 0.15f & !moved)
+            if (timer >= 0.15f && !moved)
             {
                 grig.transform.localPosition = transform.localPosition;
                 grig.transform.localRotation = transform.localRotation;
